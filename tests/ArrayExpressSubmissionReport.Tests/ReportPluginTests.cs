@@ -126,9 +126,10 @@ namespace ArrayExpressSubmissionReport.Tests
         [Fact]
         public void PluginOutsideGXDataSubmissionReportsMissesItsConfigFile()
         {
-            string plugins = Path.Combine(CopyHost(), "Modules", "BSGX", "ReportPlugins");
+            string host = CopyHost();
+            string plugins = Path.Combine(host, "Modules", "BSGX", "ReportPlugins");
             Directory.Move(Path.Combine(plugins, "GXDataSubmissionReports"), Path.Combine(plugins, "Other"));
-            Assert.Equal(1, Run(Path.Combine(this.folder, "GenomeStudio"), "Sample Probe Profile"));
+            Assert.Equal(1, Run(host, "Sample Probe Profile"));
             Assert.Contains("Missing config file", this.output);
         }
 
