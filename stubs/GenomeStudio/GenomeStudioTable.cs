@@ -1,4 +1,5 @@
-// Stand-in of GenomeStudio: the project's tables, the exported data table and a "Samples Table" with a row per sample.
+// Stand-in of GenomeStudio: the project's tables, the exported data table and a "Samples Table" with a row per sample
+// of the project, by default a row per super column of the data table.
 // A column "<sample>.<column>" is sub column <column> of super column <sample>; any other column is independent.
 using System;
 using System.Collections.Generic;
@@ -19,11 +20,11 @@ namespace GenomeStudio
 
         private Dictionary<string, Table> tables = new Dictionary<string, Table>();
 
-        public GenomeStudioTable(string tableName, string[] header, List<string[]> rows)
+        public GenomeStudioTable(string tableName, string[] header, List<string[]> rows, string[] sampleNames)
         {
             Table table = Add(tableName, header, rows);
             List<string[]> samples = new List<string[]>();
-            foreach (string sample in table.Super)
+            foreach (string sample in sampleNames ?? table.Super.ToArray())
                 samples.Add(new string[] { sample });
             Add("Samples Table", new string[] { "Sample ID" }, samples);
         }

@@ -36,7 +36,8 @@ namespace GenomeStudio
                 if (lines[line].Length > 0)
                     rows.Add(lines[line].Split('\t'));
             }
-            this.table = new GenomeStudioTable(Path.GetFileNameWithoutExtension(tableFile), header, rows);
+            this.table = new GenomeStudioTable(Path.GetFileNameWithoutExtension(tableFile), header, rows,
+                this.settings.ContainsKey("Samples") ? Setting("Samples").Split(',') : null);
         }
 
         private string Setting(string key)
