@@ -113,13 +113,18 @@ namespace ArrayExpressSubmissionReport.Tests
         }
 
         [Fact]
-        public void ConfigFileNamesTheTableAndAnEmptyValueKeepsTheDefaultColumns()
+        public void ConfigFileNamesTheTableAndAnEmptyOrMissingValueKeepsTheDefault()
         {
             string host = CopyHost();
-            File.WriteAllText(Path.Combine(host, "Modules", "BSGX", "ReportPlugins", "GXDataSubmissionReports", "ArrayExpressSubmissionReport.dll.config"),
+            string config = Path.Combine(host, "Modules", "BSGX", "ReportPlugins", "GXDataSubmissionReports", "ArrayExpressSubmissionReport.dll.config");
+            File.WriteAllText(config,
                 "<configuration><appSettings><add key=\"InputFileColumns\" value=\"\"/><add key=\"DataTableName\" value=\"Group Probe Profile\"/></appSettings></configuration>");
             Assert.Equal(0, Run(host, "Group Probe Profile"));
             Assert.Contains("DataTableName = Group Probe Profile", this.output);
+            Assert.Equal("PROBE_ID\tS1.AVG_Signal\tS1.Detection Pval\tS2.AVG_Signal\tS2.Detection Pval", DataLines()[0]);
+
+            File.WriteAllText(config, "<configuration><appSettings/></configuration>");
+            Assert.Equal(0, Run(host, "Sample Probe Profile"));
             Assert.Equal("PROBE_ID\tS1.AVG_Signal\tS1.Detection Pval\tS2.AVG_Signal\tS2.Detection Pval", DataLines()[0]);
         }
 

@@ -68,9 +68,9 @@ namespace ArrayExpressSubmissionReport
         }
         private void SetProperties()
         {
-            if (!string.IsNullOrEmpty(this.appSettings["InputFileColumns"].Value))
+            if (this.appSettings["InputFileColumns"] != null && !string.IsNullOrEmpty(this.appSettings["InputFileColumns"].Value))
                 this.inputFileColumns = this.appSettings["InputFileColumns"].Value;
-            if (!string.IsNullOrEmpty(this.appSettings["DataTableName"].Value))
+            if (this.appSettings["DataTableName"] != null && !string.IsNullOrEmpty(this.appSettings["DataTableName"].Value))
                 this.dataTableName = this.appSettings["DataTableName"].Value;
         }
 
