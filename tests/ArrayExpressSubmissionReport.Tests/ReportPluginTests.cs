@@ -20,6 +20,7 @@ namespace ArrayExpressSubmissionReport.Tests
             "ILMN_2\tIPO13\t97.6\t0.2987\t6.5\t143.2\t0.0886\t8.1\n";
 
         private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private string table = Table;
         private string output;
 
         public ReportPluginTests()
@@ -40,7 +41,7 @@ namespace ArrayExpressSubmissionReport.Tests
         private int Run(string hostDir, string tableName, params string[] properties)
         {
             string tableFile = Path.Combine(this.folder, tableName + ".txt");
-            File.WriteAllText(tableFile, Table);
+            File.WriteAllText(tableFile, this.table);
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(hostDir, "GenomeStudio.exe") + "\" \"" + tableFile + "\" report.txt " +
                 string.Join(" ", properties.Select(p => "\"" + p + "\"")));
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
@@ -90,7 +91,8 @@ namespace ArrayExpressSubmissionReport.Tests
             }, DataLines());
 
             string summaryFile = Path.Combine(this.folder, "Liver_Run1_ArrayExpress_ExperimentSummaryFile.txt");
-            string[][] hybridizations = File.ReadAllLines(summaryFile).SkipWhile(l => l != "Hybridization section").Skip(2)
+            string[] summary = File.ReadAllLines(summaryFile);
+            string[][] hybridizations = summary.SkipWhile(l => l != "Hybridization section").Skip(2)
                 .Select(l => l.Split('\t')).ToArray();
             Assert.Equal(new[] { "S1", "S2" }, hybridizations.Select(h => h[5]));
             Assert.All(hybridizations, h => Assert.Equal(new[] { "Liver_Run1_ArrayExpress_DataFile.txt", "Average" }, new[] { h[3], h[6] }));
@@ -102,6 +104,12 @@ namespace ArrayExpressSubmissionReport.Tests
             Assert.Contains("Deleting existing file: " + DataFile, this.output);
             Assert.Contains("Deleting existing file: " + summaryFile, this.output);
             Assert.Equal(data.Skip(7), DataLines());
+
+            // A view whose super columns (here groups) are not the project's samples: a column set and a Hybridization row per super column.
+            this.table = "Samples = A,B,C\n" + Table;
+            Assert.Equal(0, Run(HostDir, "Group Probe Profile", "DataTableName=Group Probe Profile"));
+            Assert.Equal(data.Skip(7), DataLines());
+            Assert.Equal(summary, File.ReadAllLines(summaryFile));
         }
 
         [Fact]

@@ -188,10 +188,6 @@ namespace ArrayExpressSubmissionReport
                sb2.Append("BioMaterialCharacteristics[Organism]\t");
                sb2.Append("BioMaterialCharacteristics[Sex]\n");
 
-               IGenomeStudioTable table = reportData.GetTableInformation();
-
-               int maxSamples = table.NumberOfRows("Samples Table");
-
                // Write section for each sample
                string tableName = properties.DataTableName;
                
@@ -200,7 +196,7 @@ namespace ArrayExpressSubmissionReport
                FileInfo fi = new FileInfo(dataFile);
                string fileName = fi.Name;
 
-               for (int j = 0; j < maxSamples; j++)
+               for (int j = 0; j < sampleNames.Length; j++)
                {
                    sb2.Append("<BioSource>" + "\t");
                    sb2.Append("<LabeledExtract>" + "\t");
@@ -238,7 +234,7 @@ namespace ArrayExpressSubmissionReport
             //Get number of records in the data table
             int maxRows = table.NumberOfRows(properties.DataTableName);
 
-            int maxSamples = table.NumberOfRows("Samples Table");
+            int maxSamples = superNames.Length;
 
             string fileName = reportData.ProjectName + "_" + this.reportData.AnalysisName + "_ArrayExpress_DataFile.txt";
             
